@@ -46,7 +46,11 @@ namespace IxdeVio
 		}
 
 		/* Standard field of degree m. */
-		public BaseField( int m, bool onb ) : this(m,onb?0:TabPoly(m)[1],onb?0:TabPoly(m)[2],onb?0:TabPoly(m)[3])
+		public BaseField( int m, bool onb ) : this(onb ? new int[] { m, 0, 0, 0 } : TabPoly(m))
+		{
+		}
+
+		private BaseField( int[] mkjl ) : this(mkjl[0],mkjl[1],mkjl[2],mkjl[3])
 		{
 		}
 
