@@ -736,12 +736,8 @@ namespace IxdeVio
 		/* MOV control. */
 		private bool VerifyMOV()
 		{
-			BigInt bi_m, bi_q = BigInt.valueOf(2);
+			BigInt bi_q = BigInt.valueOf(2).modPow(BigInt.valueOf(Gf.fm),EcN);
 			BigInt bi_b = BigInt.ONE;
-
-			bi_m = BigInt.valueOf(Gf.fm);
-			bi_q = BigInt.valueOf(2);
-			bi_q = bi_q.modPow(bi_m,EcN);
 
 			for ( int j = 0; j < 32; ++j ) {
 				bi_b = bi_b.modMul(bi_q,EcN);
@@ -861,7 +857,7 @@ namespace IxdeVio
 		private EcPoint Mxy( uint[] X1, uint[] Z1, uint[] X2, uint[] Z2,
 			uint[] x, uint[] y )
 		{
-			uint[] t1, t2, t3;
+			uint[] t1, t2;
 
 			t1 = Gf.getElement(Z1);
 			Gf.Mul(t1,Z2);
@@ -884,9 +880,7 @@ namespace IxdeVio
 			Gf.Sum(Z1,X1);
 			Gf.Mul(Z1,t2);
 			Gf.Sum(Z1,y);
-			/* t3 = x */
-			t3 = Gf.getElement(X1);
-			return new EcPoint(t3,Z1);
+			return new EcPoint(X1,Z1);
 		}
 
 		/* Multiplication of a point by a number.
