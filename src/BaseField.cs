@@ -14,7 +14,7 @@ namespace IxdeVio
 	public class BaseField
 	{
 		/* The number of 32-bit values of an element. */
-		private const int FM = 16;
+		internal const int FM = 16;
 
 		/* Degree of the field, 0 - field is not set. */
 		public int fm;

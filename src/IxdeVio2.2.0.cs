@@ -536,8 +536,8 @@ namespace IxdeVio
 
 		public EcPoint()
 		{
-			x = new uint[16];
-			y = new uint[16];
+			x = new uint[BaseField.FM];
+			y = new uint[BaseField.FM];
 		}
 
 		public EcPoint( String x, String y )
@@ -559,8 +559,8 @@ namespace IxdeVio
 
 		public void update( uint[] x, uint[] y )
 		{
-			Array.Copy(x,this.x,16);
-			Array.Copy(y,this.y,16);
+			Array.Copy(x,this.x,BaseField.FM);
+			Array.Copy(y,this.y,BaseField.FM);
 		}
 
 		public EcPoint newCopy()
@@ -573,8 +573,8 @@ namespace IxdeVio
 
 		public void Cleanup()
 		{
-			Array.Clear(x,0,16);
-			Array.Clear(y,0,16);
+			Array.Clear(x,0,BaseField.FM);
+			Array.Clear(y,0,BaseField.FM);
 		}
 
 		public bool isInfinity()
@@ -592,12 +592,12 @@ namespace IxdeVio
 			if ( ! ( b is EcPoint ) ) {
 				return false;
 			}
-			for ( int i = 0; i < 16; ++i ) {
+			for ( int i = 0; i < BaseField.FM; ++i ) {
 				if ( ((EcPoint)b).x[i] != x[i] ) {
 					return false;
 				}
 			}
-			for ( int i = 0; i < 16; ++i ) {
+			for ( int i = 0; i < BaseField.FM; ++i ) {
 				if ( ((EcPoint)b).y[i] != y[i] ) {
 					return false;
 				}
@@ -1175,20 +1175,20 @@ namespace IxdeVio
 			if ( oid[oidPos+12] > 2 || oid[oidPos+13] != 2 ) {
 				return false;
 			}
-			for ( i = 0; i < 12; ++i ) {
+			for ( i = 0; i < namedCurveOid.Length; ++i ) {
 				if ( namedCurveOid[i] != oid[oidPos+i] ) {
 					return false;
 				}
 			}
 			onb = ( oid[oidPos+12] == 2 );
 			if ( onb ) {
-				if ( oid[oidPos+14] > 4 ) {
+				if ( oid[oidPos+14] >= namedDgOnb.Length ) {
 					return false;
 				}
 				DS = namedDgOnb[oid[oidPos+14]];
 			}
 			else {
-				if ( oid[oidPos+14] > 9 ) {
+				if ( oid[oidPos+14] >= namedDgPb.Length ) {
 					return false;
 				}
 				DS = namedDgPb[oid[oidPos+14]];
