@@ -471,7 +471,7 @@ namespace IxdeVio
 			uint[] n = (uint[])m.A.Clone();	/* Module */
 			uint[] q = new uint[FM+1];		/* q*n */
 			ulong nTop;			/* Normalized top value of n */
-			uint qjj;			/* Quotient */
+			uint qHat;			/* Quotient */
 			int x;
 
 			/* Let normalize. */
@@ -484,16 +484,16 @@ namespace IxdeVio
 			for ( int i = FM*2-1; i >= FM; --i ) {
 				/* Evaluate quotient. */
 				if ( r[i] == n[FM-1] ) {
-					qjj = 0xffffffff;
+					qHat = 0xffffffff;
 				}
 				else {
-					qjj = (uint)( ( ((ulong)r[i]<<32)+r[i-1] ) / n[FM-1] );
+					qHat = (uint)( ( ((ulong)r[i]<<32)+r[i-1] ) / n[FM-1] );
 				}
-				while ( CmpQnGz(qjj,nTop,r,i) ) {
+				while ( CmpQnGz(qHat,nTop,r,i) ) {
 					/* Refine the value of the quotient. */
-					--qjj;
+					--qHat;
 				}
-				MulIntByDw(n,qjj,q);
+				MulIntByDw(n,qHat,q);
 				if ( SubP1(r,i-FM,q) < 0 ) {
 					AddPC(r,i-FM,n);
 				}
@@ -1165,7 +1165,7 @@ namespace IxdeVio
 		/* Device parameters identifier in the ASN.1 notation */
 		public bool SetStdParamsByEncodedOid( byte[] oid, int oidPos )
 		{
-			int i, DS;
+			int i, m;
 			bool onb;
 
 			if ( oid.Length < oidPos+15 ) {
@@ -1185,15 +1185,15 @@ namespace IxdeVio
 				if ( oid[oidPos+14] >= namedDgOnb.Length ) {
 					return false;
 				}
-				DS = namedDgOnb[oid[oidPos+14]];
+				m = namedDgOnb[oid[oidPos+14]];
 			}
 			else {
 				if ( oid[oidPos+14] >= namedDgPb.Length ) {
 					return false;
 				}
-				DS = namedDgPb[oid[oidPos+14]];
+				m = namedDgPb[oid[oidPos+14]];
 			}
-			if ( ! SetStdCurve(DS,onb) ) {
+			if ( ! SetStdCurve(m,onb) ) {
 				return false;
 			}
 			return SetStdBasePoint();
