@@ -1298,7 +1298,7 @@ namespace IxdeVio
 			Gf.Sum(t1,P.x);
 			Gf.SumShort(t1,EcA);
 			Gf.RootOfQuadraticEq(t2,t1,P.y);
-			if ( Gf.Trace(P.y) != (uint)PC ) {
+			if ( Gf.Trace(P.y) != PC ) {
 				Gf.SumShort(P.y,1);
 			}
 			Gf.Mul(P.y,P.x);
