@@ -623,7 +623,7 @@ namespace IxdeVio
 		/* Base point of the elliptic curve */
 		internal EcPoint EcP;			/* Base point */
 		public bool BpPresent;			/* flag BP: 1 - presented */
-		public int SignSize;			/* length of the signal */
+		public int SignSize;			/* length of the signature */
 		public int BaseSize;			/* length of the base element */
 
 		public Ecc4145()
@@ -1081,8 +1081,8 @@ namespace IxdeVio
 				return false;
 			}
 			if ( Gf.IsZero(B) || ! N.testBit(0) ) {
-				/* B-коэффициент эллиптической кривой не должен быть равным нулю,
-				 * как и порядок основной точки не должен быть четным.
+				/* The B coefficient of the curve must not be zero,
+				 * and the order of the base point must not be even.
 				 */
 				return false;
 			}
@@ -1224,22 +1224,22 @@ namespace IxdeVio
 				t2 = Gf.getElement(x0);
 				Gf.Square(t2);
 				t3 = Gf.getElement(t2);
-				/* Установка с = с*(с^2) */
+				/* t3 = x^3 */
 				Gf.Mul(t3,x0);
 				if ( EcA != 0 ) {
-					/* Установка f = f+с^2 */
+					/* t3 = t3+x^2 */
 					Gf.Sum(t3,t2);
 				}
-				/* Установка F = f+b */
+				/* t3 = t3+b */
 				Gf.Sum(t3,EcB);
 
 				r = Gf.RootOfQuadraticEq(x0,t3,y0);
 				if ( r != 0 ) {
 					EcPoint P = new EcPoint(x0,y0);
 					if ( VerifyPublicKey(P) ) {
-						/* Выход из цикла при выполнении критериев:
-						 * - верность решения уравнения;
-						 * - основная точка принадлежит кривой.
+						/* Leave the loop when:
+						 * - the equation has a solution;
+						 * - the base point lies on the curve.
 						 */
 						return P;
 					}
@@ -1287,7 +1287,7 @@ namespace IxdeVio
 			/* Reset least Significant bit. */
 			P.x[0] &= 0xfffffffe;
 			if ( Gf.Trace(P.x) != (uint)EcA ) {
-				/* Установка бита ненулевого следа */
+				/* Set the bit of nonzero trace. */
 				P.x[0] |= 1;
 			}
 			t1 = Gf.getElement(P.x);
@@ -1479,7 +1479,7 @@ namespace IxdeVio
 					continue;
 				}
 				l = CvHash2Base(hash);
-				/* с = h*x. */
+				/* c = h*x. */
 				Gf.Mul(l,T.x);
 				/* r = c mod n. */
 				r = CvBase2Int(l);
