@@ -1,7 +1,4 @@
 using System;
-using System.Text;
-using System.Diagnostics;
-using System.Reflection;
 using System.Security.Cryptography;
 
 namespace IxdeVio
