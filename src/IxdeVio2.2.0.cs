@@ -103,7 +103,7 @@ namespace IxdeVio
 				n >>= 1;
 				++l;
 			}
-			/* FM bit values Multiply by the number of bits in the insignificant portion. */
+			/* 32 bits for each word below word i, plus the bits of word i. */
 			return i*32+l;
 		}
 
@@ -434,13 +434,13 @@ namespace IxdeVio
 
 			/* Loop for each bit of the exponent. */
 			for ( ; e != 0; e >>= 1 ) {
-				/* If the current value bit is equal to 1 Multiply number is
-				 * raised at the current point, if the bit is equal to 0 Multiply - no.
+				/* If the current bit of the exponent is 1, multiply the result
+				 * by the current power; if it is 0, do not.
 				 */
 				if ( ( e & 1 ) != 0 ) {
 					n = n.multiply(x);
 				}
-				/* Regardless of its value bits squared number that points to a current. */
+				/* Whatever the bit, square the current power. */
 				x = x.multiply(x);
 			}
 			return n;
@@ -509,15 +509,14 @@ namespace IxdeVio
 
 			/* Loop for each bit of the exponent. */
 			for ( int i=0; i < l; ++i ) {
-				/* If the current value bit is equal to 1, Multiply number is
-				 * Raised at the current point, if the bit is equal to 0,
-				 * Multiply - no.
+				/* If the current bit of the exponent is 1, multiply the result
+				 * by the current power; if it is 0, do not.
 				 */
 				if ( e.testBit(i) ) {
 					n = n.modMul(x,m);
 				}
-				/* Regardless of its value bits squared number that points to a current
-				 * the module.
+				/* Whatever the bit, square the current power modulo
+				 * the modulus.
 				 */
 				x = x.modMul(x,m);
 			}
@@ -635,7 +634,7 @@ namespace IxdeVio
 			Prng = rng;
 		}
 
-		/* Check that the elliptic curve is the point. */
+		/* Check that the point lies on the elliptic curve. */
 		private bool PointOnCurve( EcPoint P )
 		{
 			uint[] t1, t2;
@@ -718,15 +717,15 @@ namespace IxdeVio
 							break;
 						}
 					}
-					/* If gm is not equal to n-1, the result is a simple number
-					 * so n - a composite number.
+					/* If gm is not equal to n-1,
+					 * n is a composite number.
 					 */
 					if ( ! gm.Equals(nm1) ) {
 						return false;
 					}
 				}
 			}
-			/* After 50 repetitions, it was decided that n is the number of primes. */
+			/* After 50 rounds, n is taken to be prime. */
 			return true;
 		}
 
@@ -745,8 +744,8 @@ namespace IxdeVio
 			return true;
 		}
 
-		/* Convert signs of length 2t to the C (base element of a field).
-		 * Hash-code length |n|, using the transformation Leftmost bits.
+		/* Convert the hash code to C (an element of the base field),
+		 * keeping its leftmost bits.
 		 */
 		private uint[] CvHash2Base( byte[] hash )
 		{
@@ -883,7 +882,7 @@ namespace IxdeVio
 		/* Multiplication of a point by a number.
 		 * X, Z - point coordinates, k - number.
 		 * fm - Number of bits in the number k.
-		 * When performing multiplication operation Gf.Madd and Gf.Mdbl constantly
+		 * When performing multiplication operation Madd and Mdbl constantly
 		 * perform addition and doubling, respectively. The results are stored
 		 * in variables a, b, c and d.
 		 * Depending on the value of the bit number step k to add point
@@ -1073,7 +1072,7 @@ namespace IxdeVio
 				/* Non-binary element. */
 				return false;
 			}
-			/* Occupies excess binary element. */
+			/* The element exceeds the field. */
 			if ( ! Gf.OnField(B) ) {
 				return false;
 			}
@@ -1122,7 +1121,7 @@ namespace IxdeVio
 			if ( EcN.signum() == 0 ) {
 				return false;
 			}
-			/* Occupies excess binary element. */
+			/* The element exceeds the field. */
 			if ( ! Gf.OnField(P.x) || ! Gf.OnField(P.y) ) {
 				return false;
 			}
@@ -1159,7 +1158,7 @@ namespace IxdeVio
 		private static int[] namedDgPb = { 163, 167, 173, 179, 191, 233, 257, 307, 367, 431 };
 		private static int[] namedDgOnb = { 173, 179, 191, 233, 431 };
 
-		/* Device parameters identifier in the ASN.1 notation */
+		/* Set the standard parameters by their identifier in the ASN.1 notation. */
 		public bool SetStdParamsByEncodedOid( byte[] oid, int oidPos )
 		{
 			int i, m;
@@ -1196,7 +1195,7 @@ namespace IxdeVio
 			return SetStdBasePoint();
 		}
 
-		/* Generating the base point of a boolean elliptic curve. */
+		/* Generating the base point of a binary elliptic curve. */
 		public EcPoint GenerateBasePoint()
 		{
 			uint[] x0, y0, t2, t3;
@@ -1310,9 +1309,8 @@ namespace IxdeVio
 		 */
 		public bool VerifyPublicKeyPartial( EcPoint Q )
 		{
-			/* If there are no settings boolean elliptic curve, showing
-			 * Result of the transfer. If the settings boolean elliptic curve
-			 * Available to start checking the public key.
+			/* Without the parameters of the binary elliptic curve, report
+			 * failure. With them, start checking the public key.
 			 */
 			if ( EcN.signum() == 0 ) {
 				return false;
@@ -1323,7 +1321,7 @@ namespace IxdeVio
 			if ( Q.isInfinity() ) {
 				return false;
 			}
-			/* Check that the elliptic curve point. */
+			/* Check that the point lies on the elliptic curve. */
 			if ( ! PointOnCurve(Q) ) {
 				return false;
 			}
@@ -1339,9 +1337,8 @@ namespace IxdeVio
 		 */
 		public bool VerifyPublicKey( EcPoint Q )
 		{
-			/* If there are no settings boolean elliptic curve, showing
-			 * Result of the transfer. If the settings boolean elliptic curve
-			 * Available to start checking the public key.
+			/* Without the parameters of the binary elliptic curve, report
+			 * failure. With them, start checking the public key.
 			 */
 			if ( ! VerifyPublicKeyPartial(Q) ) {
 				return false;
@@ -1385,7 +1382,7 @@ namespace IxdeVio
 					return false;
 				}
 				if ( ! IntIsPrime(EcN) ) {
-					/* The order of a base point is not simple - the end of the audit. */
+					/* The order of a base point is not prime - the end of the verification. */
 					return false;
 				}
 				if ( Gf.fm >= 316 ) {
