@@ -1283,7 +1283,7 @@ namespace IxdeVio
 			/* Reset least Significant bit. */
 			P.x[0] &= 0xfffffffe;
 			if ( Gf.Trace(P.x) != (uint)EcA ) {
-				/* Set the bit of nonzero trace. */
+				/* Set the low bit, so that the trace of x equals A. */
 				P.x[0] |= 1;
 			}
 			t1 = Gf.getElement(P.x);
